@@ -1,0 +1,123 @@
+using System;
+
+namespace Grappling_Game
+{
+    public abstract class EditableProperty
+    {
+        public abstract void ChangeValue(object o);
+
+        public abstract bool TryParse(string value, out object result);
+
+        public virtual Type PropertyType { get; }
+
+        public virtual string Name { get; protected set; }
+
+        public virtual string ID { get; protected set; }
+    }
+
+    /// <summary>
+    /// Binds an object's property to a parser P, and applies edits only when they pass the optional
+    /// limits.
+    /// </summary>
+    public class EditableProperty<P, T> : EditableProperty where P : IParser<T>
+    {
+        public override Type PropertyType
+        {
+            get { return typeof(T); }
+        }
+
+        public GameObject Obj { get; private set; }
+
+        public T Value { get; private set; }
+
+        public P Wrapper { get; private set; }
+
+        public override string Name { get; protected set; }
+
+        public override string ID { get; protected set; }
+
+        private Action<T> propChange;
+
+        /// <summary>
+        /// Read as consecutive pairs of bounds, for example {0, 10, 20, 30} gives the ranges 0..10
+        /// and 20..30.
+        /// </summary>
+        private T[] ranges;
+
+        private bool whiteList;
+
+        public EditableProperty(GameObject parentObject, P wrapper, string name, string id,
+            Action<T> propertyChange, T[] limits = null, bool whitelist = true)
+        {
+            Obj = parentObject;
+
+            Wrapper = wrapper;
+
+            Value = Wrapper.Value;
+            Name = name;
+            ID = id;
+
+            propChange = propertyChange;
+
+            ranges = limits;
+            whiteList = whitelist;
+        }
+
+        /// <summary>
+        /// With limits {0, 10}, the value 5 matches and returns whiteList, while 15 matches nothing
+        /// and returns !whiteList.
+        /// </summary>
+        public bool IsValid(T val)
+        {
+            // Null limits, or a type that is not IComparable<T>, accept every value.
+            if (ranges == null || !(val is IComparable<T>))
+                return true;
+
+            IComparable<T> comparableVal = (IComparable<T>)val;
+            for (int i = 0; i < ranges.Length; i++)
+            {
+                // A value counts as a match when it equals a bound, is above an even-indexed
+                // bound, or is below an odd-indexed bound.
+                if (comparableVal.CompareTo(ranges[i]) == 0 || (comparableVal.CompareTo(ranges[i]) > 0 ^ i % 2 == 1))
+                    return whiteList;
+            }
+            return !whiteList;
+        }
+
+        public override void ChangeValue(object o)
+        {
+            ChangeValue(Wrapper.Cast(o));
+        }
+
+        /// <summary>
+        /// Invalid values are dropped without notice, so Value and the callback stay unchanged.
+        /// </summary>
+        public void ChangeValue(T newVal)
+        {
+            if (IsValid(newVal))
+            {
+                Value = newVal;
+                propChange(newVal);
+            }
+        }
+
+        public override string ToString()
+        {
+            // The leading bracket is never closed here.
+            return "[" + ID + "|" + Utility.RemoveSpaces(Value.ToString());
+        }
+
+        public override bool TryParse(string value, out object result)
+        {
+            T typedVal;
+            bool outcome = TryParse(value, out typedVal);
+            result = typedVal;
+            return outcome;
+        }
+
+        public bool TryParse(string value, out T result)
+        {
+            return Wrapper.TryParse(value, out result);
+        }
+    }
+}

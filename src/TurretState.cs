@@ -1,0 +1,11 @@
+namespace Grappling_Game
+{
+    internal enum TurretState
+    {
+        /// <summary>
+        /// Idle until a target is found, then Tracking.
+        /// </summary>
+        Idle,
+        Tracking
+    }
+}
