@@ -18,7 +18,7 @@ namespace Grappling_Game
         private readonly int length;
 
         public BreakableWindow(Vector2 position, int length, bool sideways) : base(ResourceManager.SinglePixelTexture,
-            position, Vector2.One, Color.White * 0.8f)
+            position, Vector2.One, Color.White * 0.8f, null)
         {
             this.sideways = sideways;
             this.length = length;

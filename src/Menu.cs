@@ -23,12 +23,17 @@ namespace Grappling_Game
         // The drawing rectangle of the background panel.
         private FloatRect bgRect;
 
-        public Menu(Texture2D background, MenuAlignment align, string titleText, UIObject[] uiElements)
+        public Menu(Texture2D background, MenuAlignment alignment, string heading, UIObject[] items)
         {
             this.background = background;
-            this.titleText = titleText;
-            this.uiElements = uiElements;
-            this.alignment = align;
+            this.titleText = heading;
+            this.uiElements = items;
+            this.alignment = alignment;
+        }
+
+        // A menu with no background picture, drawn over whatever is behind it.
+        public Menu(MenuAlignment alignment, string heading, UIObject[] items) : this(null, alignment, heading, items)
+        {
         }
 
         // Starts the menu object—also links the children

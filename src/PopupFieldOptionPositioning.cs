@@ -21,5 +21,9 @@ namespace Grappling_Game
         /// Positions the list of options below the selected item, with right sides aligned.
         /// </summary>
         BelowRightAligned,
+        /// <summary>
+        /// Lets the field choose: the list opens above and to the right, or below and to the left.
+        /// </summary>
+        Default,
     }
 }

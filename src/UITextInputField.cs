@@ -62,7 +62,7 @@ namespace Grappling_Game
         {
             if (CheckSettings(TextInputOptions.IgnoreSpaces))
                 textEntered = textEntered.Replace(" ", string.Empty);
-            if (CheckSettings(TextInputOptions.NoNumbers))
+            if (CheckSettings(TextInputOptions.IgnoreNumbers))
                 for(int i = 0; i < textEntered.Length; i++)
                 {
                     if (char.IsDigit(textEntered[i]))
