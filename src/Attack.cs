@@ -3,11 +3,14 @@ using Microsoft.Xna.Framework;
 namespace Grappling_Game
 {
     /// <summary>
-    /// A short-lived hitbox made by an attack; inactive after its duration in frames.
+    /// A short-lived hitbox made by an attack, drawn as its translucent colour. Its collider (a
+    /// PlayerAttack trigger breaks windows) is centred on the drawn box, the box stays centred on
+    /// its owner while the owner moves, and it turns inactive after its duration in frames.
     /// </summary>
     public class Attack : GameObject
     {
         private int framesLeft;
+        private readonly Vector2 ownerOffset;
         public GameObject Owner { get; }
 
         public Attack(Vector2 position, Vector2 size, Color color, Collider collider, int duration, int damage, GameObject owner) : base(ResourceManager.SinglePixelTexture, position, size, color, collider, true)
@@ -15,6 +18,37 @@ namespace Grappling_Game
             framesLeft = duration;
             Damage = damage;
             Owner = owner;
+            if (Collider != null)
+                Collider.LocalRect = new FloatRect((size - Collider.LocalRect.Size) / 2f, Collider.LocalRect.Size);
+            // The box keeps the place it was given relative to the owner's centre, only
+            // horizontally centred on the owner.
+            if (owner != null)
+                ownerOffset = new Vector2(-size.X / 2f, position.Y - owner.Rect.Center.Y);
+        }
+
+        public override void Start()
+        {
+            FollowOwner();
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            FollowOwner();
+            framesLeft--;
+            if (framesLeft <= 0)
+                IsActive = false;
+        }
+
+        private void FollowOwner()
+        {
+            if (Owner != null)
+                Position = Owner.Rect.Center + ownerOffset;
+        }
+
+        public override object Clone()
+        {
+            return new Attack(Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone(), framesLeft, Damage, Owner);
         }
     }
 }

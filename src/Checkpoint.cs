@@ -1,21 +1,40 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace Grappling_Game
 {
     /// <summary>
-    /// Touching it once heals the player and moves the respawn point here.
+    /// Touching it once heals the player and moves the respawn point here. It is drawn dimmed
+    /// until then and bright, with an outline, once activated.
     /// </summary>
     public class Checkpoint : GameObject
     {
+        private readonly Color activeTint;
+
         public bool Activated { get; private set; }
 
         public Checkpoint(Sprite texture, Vector2 position, Vector2 size, Color colorTint) : base(texture, position, size, colorTint, new Collider(Vector2.Zero, size, ColliderTag.Checkpoint, true), true)
         {
+            activeTint = colorTint;
+            ColorTint = new Color(colorTint.ToVector3() * 0.45f);
         }
 
         public void ActivateCheckpoint()
         {
             Activated = true;
+            ColorTint = activeTint;
+        }
+
+        public override void Draw(SpriteBatch sb)
+        {
+            base.Draw(sb);
+            if (Activated)
+                ParentWorld.DrawRect(sb, Space.World, Position, Size, ParentWorld.ViewportToWorldScale(3f), Color.White, Layers.Foreground2);
+        }
+
+        public override object Clone()
+        {
+            return new Checkpoint(Texture, Position, Size, activeTint);
         }
     }
 }

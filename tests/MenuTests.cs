@@ -1,0 +1,45 @@
+using System.IO;
+using Xunit;
+
+namespace Grappling_Game.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        private readonly GameFixture fixture;
+
+        public MenuTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void StartsInTheMainMenuWithResourcesLoaded()
+        {
+            Assert.Equal(GameState.Menu, fixture.StartState);
+            Assert.NotNull(ResourceManager.TitleFont);
+            Assert.NotNull(ResourceManager.Stage1Music);
+            Assert.NotEmpty(ResourceManager.Backgrounds);
+        }
+
+        [Fact]
+        public void OptionsAndMainMenuButtonsChangeState()
+        {
+            fixture.Click("OnOptionsClicked");
+            Assert.Equal(GameState.Options, fixture.Game.State);
+            fixture.Game.RunOneFrame();
+            fixture.Click("OnMainMenuClicked");
+            Assert.Equal(GameState.Menu, fixture.Game.State);
+        }
+
+        [Fact]
+        public void ScoreLineRoundTripsThroughTheScoreFileFormat()
+        {
+            Scores scores = new Scores(83.5, true);
+            string[] split = ("Skyline;" + scores.ToString()).Split(';');
+            Assert.Equal(3, split.Length);
+            Assert.Equal(83.5, System.Convert.ToDouble(split[1]));
+            Assert.True(System.Convert.ToBoolean(split[2]));
+        }
+    }
+}
