@@ -132,12 +132,13 @@ namespace Grappling_Game
 
         #region Loop
         /// <summary>
-        /// Runs every frame, paused or not: clears what was gathered for the debug display.
+        /// Runs every frame, paused or not: clears what was gathered for the debug display, and
+        /// makes this the world that the physics' raycasts test against.
         /// </summary>
         public virtual void EarlyUpdate()
         {
             debugLines.Clear();
-            Physics.ClearDebugRecords();
+            Physics.ClearDebugRecords(this);
         }
 
         /// <summary>
