@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Grappling_Game
 {
@@ -69,16 +70,16 @@ namespace Grappling_Game
         /// </summary>
         public bool IsValid(T val)
         {
-            // Null limits, or a type that is not IComparable<T>, accept every value.
-            if (ranges == null || !(val is IComparable<T>))
+            // Null limits, or a type that can't be ordered, accept every value. Enums are ordered
+            // by their numbers, although they are not IComparable<T>.
+            if (ranges == null || !(val is IComparable))
                 return true;
 
-            IComparable<T> comparableVal = (IComparable<T>)val;
-            for (int i = 0; i < ranges.Length; i++)
+            Comparer<T> comparer = Comparer<T>.Default;
+            for (int i = 0; i + 1 < ranges.Length; i += 2)
             {
-                // A value counts as a match when it equals a bound, is above an even-indexed
-                // bound, or is below an odd-indexed bound.
-                if (comparableVal.CompareTo(ranges[i]) == 0 || (comparableVal.CompareTo(ranges[i]) > 0 ^ i % 2 == 1))
+                // A value matches a pair when it lies between its two bounds, bounds included.
+                if (comparer.Compare(val, ranges[i]) >= 0 && comparer.Compare(val, ranges[i + 1]) <= 0)
                     return whiteList;
             }
             return !whiteList;

@@ -455,7 +455,7 @@ namespace Grappling_Game
                    // 1). The Direction setter keeps it normalized.
                    Direction = new Vector2((float)Math.Cos(Utility.DegToRad(f)), (float)Math.Sin(Utility.DegToRad(f)));
                }, new float[] { 0, 360 }));
-            Properties.Add("ct", new EditableProperty<ColorWrapper, Color>(this, new ColorWrapper(ColorTint), "Tint", "rot", (c) =>
+            Properties.Add("ct", new EditableProperty<ColorWrapper, Color>(this, new ColorWrapper(ColorTint), "Tint", "ct", (c) =>
                {
                    ColorTint = c;
                }));

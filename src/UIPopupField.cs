@@ -103,7 +103,9 @@ namespace Grappling_Game
 
         public override void Update()
         {
-            options.Update();
+            // A closed list takes no clicks.
+            if (options.IsActive)
+                options.Update();
             if (InputManager.GetMouseButtonDown(MouseButtons.Left))
             {
                 if (IsMouseOver())
