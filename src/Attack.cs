@@ -5,7 +5,8 @@ namespace Grappling_Game
     /// <summary>
     /// A short-lived hitbox made by an attack, drawn as its translucent colour. Its collider (a
     /// PlayerAttack trigger breaks windows) is centred on the drawn box, the box stays centred on
-    /// its owner while the owner moves, and it turns inactive after its duration in frames.
+    /// its owner while the owner moves (a grapple attack carries it along), and it turns
+    /// inactive after its duration in frames.
     /// </summary>
     public class Attack : GameObject
     {
@@ -20,10 +21,9 @@ namespace Grappling_Game
             Owner = owner;
             if (Collider != null)
                 Collider.LocalRect = new FloatRect((size - Collider.LocalRect.Size) / 2f, Collider.LocalRect.Size);
-            // The box keeps the place it was given relative to the owner's centre, only
-            // horizontally centred on the owner.
-            if (owner != null)
-                ownerOffset = new Vector2(-size.X / 2f, position.Y - owner.Rect.Center.Y);
+            // With an owner the box is centred on the owner's centre (the position passed in is
+            // then only the first frame's place); without one it stays where it was put.
+            ownerOffset = -size / 2f;
         }
 
         public override void Start()

@@ -25,11 +25,14 @@ namespace Grappling_Game
             ColorTint = activeTint;
         }
 
+        /// <summary>
+        /// Drawn behind the player, who stands in front of it when it respawns here.
+        /// </summary>
         public override void Draw(SpriteBatch sb)
         {
-            base.Draw(sb);
+            ParentWorld.DrawSprite(sb, Space.World, Texture, Position, Size, ColorTint, SpriteEffects.None, Layers.Midground);
             if (Activated)
-                ParentWorld.DrawRect(sb, Space.World, Position, Size, ParentWorld.ViewportToWorldScale(3f), Color.White, Layers.Foreground2);
+                ParentWorld.DrawRect(sb, Space.World, Position, Size, ParentWorld.ViewportToWorldScale(3f), Color.White, Layers.Midground);
         }
 
         public override object Clone()

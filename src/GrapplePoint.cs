@@ -3,9 +3,11 @@ using Microsoft.Xna.Framework;
 namespace Grappling_Game
 {
     /// <summary>
-    /// A fixed point the player grapples to and hangs from. Reaching it puts the player in
+    /// A point the player grapples to and hangs from. Reaching it puts the player in
     /// PlayerState.Hanging for GrappleTimer frames; Space during the hang completes it and
-    /// launches the player, running out of time just lets go.
+    /// launches the player, running out of time just lets go. A point given a moving state in a
+    /// level (for example "[ms|OnRails[pln|4[psp|0.03") steers the rope towards where it is now
+    /// and carries the hanging player along.
     /// </summary>
     public class GrapplePoint : Grappleable
     {
@@ -16,12 +18,21 @@ namespace Grappling_Game
 
         protected Sprite bottomSprite;
         protected Vector2 bottomSize;
+        /// <summary>
+        /// The player grappling to or hanging from this point, null when none is.
+        /// </summary>
+        private Player grappler;
 
         public GrapplePoint(Vector2 position, Sprite bottom, Vector2 bottomSize) : base(bottom, position, bottomSize, Color.White, null)
         {
             bottomSprite = bottom;
             this.bottomSize = bottomSize;
             GrappleTimer = DefaultHangFrames;
+        }
+
+        public override void OnGrappleStart()
+        {
+            grappler = ParentWorld.FindObjectOfType<Player>();
         }
 
         /// <summary>
@@ -35,6 +46,7 @@ namespace Grappling_Game
             player.Mover.Velocity = Vector2.Zero;
             player.Mover.Acceleration = Vector2.Zero;
             player.playerState = PlayerState.Hanging;
+            grappler = player;
         }
 
         /// <summary>
@@ -43,11 +55,35 @@ namespace Grappling_Game
         /// </summary>
         public override void OnGrappleEnd(GrappleEndCondition condition)
         {
+            grappler = null;
             if (condition != GrappleEndCondition.Complete)
                 return;
             Player player = ParentWorld.FindObjectOfType<Player>();
             if (player != null)
                 player.GrappleLaunch();
+        }
+
+        /// <summary>
+        /// Follows the point's own movement: the rope is aimed at where the point is now, at the
+        /// speed the player already has, and a hanging player moves with the point. A point
+        /// that stays put changes nothing here.
+        /// </summary>
+        public override void Update()
+        {
+            base.Update();
+            if (grappler == null)
+                return;
+            if (grappler.playerState == PlayerState.Grappling)
+            {
+                Vector2 toPoint = Rect.Center - (grappler.Rect.Center + grappler.grappleOriginOffset);
+                float speed = grappler.Mover.Velocity.Length();
+                if (toPoint != Vector2.Zero && speed > 0)
+                    grappler.Mover.Velocity = Vector2.Normalize(toPoint) * speed;
+            }
+            else if (grappler.playerState == PlayerState.Hanging)
+                grappler.Position += Position - PrevPos;
+            else
+                grappler = null;
         }
 
         public override object Clone()

@@ -84,7 +84,28 @@ namespace Grappling_Game
             Stage1Music = new MusicTrack(sound("Music/stage1"));
             VictoryMusic = new MusicTrack(sound("Music/victory"));
 
-            GameObjects = new List<GameObject>();
+            // The index in this list is the n of "o<n>" in a level file, so entries are only ever
+            // appended. A spawn is a Clone of its prototype, moved to its cell's lower-left corner.
+            Sprite spike = texture("spike"), turret = texture("turret"), checkpoint = texture("checkpoint"), goal = texture("goal");
+            Vector2 playerSize = new Vector2(0.75f, 1.5f);
+            TextTileGO textTile = new TextTileGO(0, Vector2.Zero, Vector2.One, Color.White, null, GameUIFont);
+            // Which properties the editor offers; a level sets them as "[msg|Hello_there[drw|False".
+            textTile.AccessibleIDs = new List<string> { "msg", "drw", "tle", "tscl" };
+            // A grapple point can move back and forth along its rotation: "[ms|OnRails[pln|4[psp|0.03".
+            GrapplePoint grapplePoint = new GrapplePoint(Vector2.Zero, GrapplePointSpriteSheet[0, 0], new Vector2(0.5f));
+            grapplePoint.AccessibleIDs = new List<string> { "ms", "rot", "pln", "psp" };
+            GameObjects = new List<GameObject>
+            {
+                /* 0 */ new Player(Vector2.Zero, playerSize, Color.White, new Collider(Vector2.Zero, playerSize, ColliderTag.Player, false), 1f, 0.3f),
+                /* 1 */ new Spike(spike, Vector2.Zero, Vector2.One, Color.White),
+                /* 2 */ grapplePoint,
+                /* 3 */ new Checkpoint(checkpoint, Vector2.Zero, new Vector2(1f, 2f), Color.White),
+                /* 4 */ new Goal(goal, Vector2.Zero, new Vector2(1f, 3f), Color.White),
+                /* 5 */ new Turret(turret, texture("turretbarrel"), Vector2.Zero, Vector2.One, Color.White, new Collider(0f, 0f, 1f, 0.4f, ColliderTag.Surface, false), new Vector2(0f, -1f)),
+                /* 6 */ new BreakableWindow(Vector2.Zero, 3, false),
+                /* 7 */ new BreakableWindow(Vector2.Zero, 3, true),
+                /* 8 */ textTile,
+            };
         }
     }
 }
