@@ -45,10 +45,5 @@ namespace Grappling_Game
             if (Owner != null)
                 Position = Owner.Rect.Center + ownerOffset;
         }
-
-        public override object Clone()
-        {
-            return new Attack(Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone(), framesLeft, Damage, Owner);
-        }
     }
 }

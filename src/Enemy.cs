@@ -11,10 +11,5 @@ namespace Grappling_Game
         public Enemy(Sprite texture, Vector2 position, Vector2 size, Color colorTint, Collider collider) : base(texture, position, size, colorTint, collider)
         {
         }
-
-        public override object Clone()
-        {
-            return new Enemy(Texture, Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone());
-        }
     }
 }
