@@ -275,5 +275,62 @@ namespace Grappling_Game.Tests
                 File.Delete(CustomDir + level + ".lvl");
             }
         }
+
+        [Fact]
+        public void PausingStopsTheWorldAndTheTimerUntilResume()
+        {
+            try
+            {
+                Play("Old Warehouse");
+                GameObject player = Player();
+                player.Position += new Vector2(0f, 2f);
+                Game.SetGameState(GameState.Pause);
+                Vector2 position = player.Position;
+                TimeSpan time = fixture.World.LevelTimer.Elapsed;
+                for (int i = 0; i < 5; i++)
+                    Game.RunOneFrame();
+                Assert.Equal(position, player.Position);
+                Assert.Equal(time, fixture.World.LevelTimer.Elapsed);
+
+                fixture.Click("OnResumeClicked");
+                for (int i = 0; i < 5; i++)
+                    Game.RunOneFrame();
+                Assert.Equal(GameState.Game, Game.State);
+                Assert.True(player.Position.Y < position.Y);
+            }
+            finally
+            {
+                Game.SetGameState(GameState.Menu);
+            }
+        }
+
+        [Fact]
+        public void StartRunsTheLevelsInOrderAndEndsOnVictory()
+        {
+            string saved = File.ReadAllText(Game.ScoreFilePath);
+            Dictionary<string, Scores> scores = Game.LevelScores;
+            try
+            {
+                Game.LevelScores = new Dictionary<string, Scores>();
+                Game.Playlist = null;
+                fixture.Click("OnStartClicked");
+                Assert.Equal(Game.Levels[0], Game.CurrentLevel);
+                Game.SetGameState(GameState.LevelComplete);
+                fixture.Click("OnContinueClicked");
+                Assert.Equal(Game.Levels[1], Game.CurrentLevel);
+
+                Game.NextLevel(Game.Levels[Game.Levels.Length - 1]);
+                Game.SetGameState(GameState.LastLevelComplete);
+                fixture.Click("OnContinueClicked");
+                Assert.Equal(GameState.Victory, Game.State);
+            }
+            finally
+            {
+                File.WriteAllText(Game.ScoreFilePath, saved);
+                Game.LevelScores = scores;
+                Game.IsFullPlaythrough = false;
+                Game.SetGameState(GameState.Menu);
+            }
+        }
     }
 }
