@@ -34,9 +34,9 @@ namespace Grappling_Game
         /// </summary>
         private readonly List<Tuple<Vector2, Vector2, bool>> raycastRecords = new List<Tuple<Vector2, Vector2, bool>>();
         /// <summary>
-        /// The world whose objects rays are cast against.
+        /// The world whose objects rays are cast against: the one this manager was given to.
         /// </summary>
-        private World world;
+        public World World { get; set; }
 
         /// <summary>
         /// Added to the velocity of Free objects every frame, in units per frame per frame.
@@ -168,11 +168,10 @@ namespace Grappling_Game
 
         /// <summary>
         /// Starts a frame of the world: forgets the collisions and rays recorded for the debug
-        /// drawing, and casts the rays that follow against this world's objects.
+        /// drawing.
         /// </summary>
-        public void ClearDebugRecords(World world)
+        public void ClearDebugRecords()
         {
-            this.world = world;
             collisionRecords.Clear();
             raycastRecords.Clear();
         }
@@ -295,9 +294,9 @@ namespace Grappling_Game
 
             float nearest = float.MaxValue;
             ColliderTag nearestTag = ColliderTag.Default;
-            if (world != null)
+            if (World != null)
             {
-                foreach (GameObject obj in world.GameObjects)
+                foreach (GameObject obj in World.GameObjects)
                 {
                     if (!Collides(obj) || (obj.Collider.IsTrigger && !hitTriggers))
                         continue;

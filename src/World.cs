@@ -66,6 +66,7 @@ namespace Grappling_Game
             this.game = game;
             UnitSize = unitSize;
             Physics = physics;
+            Physics.World = this;
             Focus = focus;
             PanSpeed = panSpeed;
             lastViewportWidth = ViewportWidth;
@@ -132,13 +133,12 @@ namespace Grappling_Game
 
         #region Loop
         /// <summary>
-        /// Runs every frame, paused or not: clears what was gathered for the debug display, and
-        /// makes this the world that the physics' raycasts test against.
+        /// Runs every frame, paused or not: clears what was gathered for the debug display.
         /// </summary>
         public virtual void EarlyUpdate()
         {
             debugLines.Clear();
-            Physics.ClearDebugRecords(this);
+            Physics.ClearDebugRecords();
         }
 
         /// <summary>
