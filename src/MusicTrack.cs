@@ -1,9 +1,10 @@
-using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Media;
 
 namespace Grappling_Game
 {
     /// <summary>
-    /// A looping music track whose volume follows MasterVolume.
+    /// A looping music track whose volume follows MasterVolume. It plays through MediaPlayer, so
+    /// SoundEffect.MasterVolume (the mute of the sound effects) leaves it alone.
     /// </summary>
     public class MusicTrack
     {
@@ -12,25 +13,25 @@ namespace Grappling_Game
         /// </summary>
         public static float MasterVolume { get; set; } = 1f;
 
-        private readonly SoundEffectInstance instance;
+        private readonly Song song;
 
-        public bool IsPlaying { get { return instance.State == SoundState.Playing; } }
+        public bool IsPlaying { get { return MediaPlayer.Queue.ActiveSong == song && MediaPlayer.State == MediaState.Playing; } }
 
-        public MusicTrack(SoundEffect sound)
+        public MusicTrack(Song song)
         {
-            instance = sound.CreateInstance();
-            instance.IsLooped = true;
+            this.song = song;
         }
 
         public void Play()
         {
-            instance.Volume = MasterVolume;
-            instance.Play();
+            MediaPlayer.IsRepeating = true;
+            MediaPlayer.Volume = MasterVolume;
+            MediaPlayer.Play(song);
         }
 
         public void Stop()
         {
-            instance.Stop();
+            MediaPlayer.Stop();
         }
 
         /// <summary>
@@ -38,8 +39,8 @@ namespace Grappling_Game
         /// </summary>
         public void Update()
         {
-            if (instance.Volume != MasterVolume)
-                instance.Volume = MasterVolume;
+            if (MediaPlayer.Volume != MasterVolume)
+                MediaPlayer.Volume = MasterVolume;
         }
     }
 }

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Media;
 
 namespace Grappling_Game
 {
@@ -51,6 +52,7 @@ namespace Grappling_Game
             GraphicsDevice graphicsDevice = ((IGraphicsDeviceService)content.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
             Func<string, Texture2D> texture = name => Texture2D.FromFile(graphicsDevice, Path.Combine(content.RootDirectory, "Textures", name + ".png"));
             Func<string, SoundEffect> sound = name => SoundEffect.FromFile(Path.Combine(content.RootDirectory, name + ".wav"));
+            Func<string, Song> song = name => Song.FromUri(name, new Uri(Path.Combine(content.RootDirectory, name + ".ogg"), UriKind.Relative));
 
             TitleFont = content.Load<SpriteFont>("Fonts/TitleFont");
             GameUIFont = content.Load<SpriteFont>("Fonts/GameUIFont");
@@ -80,9 +82,9 @@ namespace Grappling_Game
             TurretLockOnSound = sound("Sounds/turretlockon");
             WindowBreakSound = sound("Sounds/windowbreak");
 
-            TitleScreenMusic = new MusicTrack(sound("Music/title"));
-            Stage1Music = new MusicTrack(sound("Music/stage1"));
-            VictoryMusic = new MusicTrack(sound("Music/victory"));
+            TitleScreenMusic = new MusicTrack(song("Music/title"));
+            Stage1Music = new MusicTrack(song("Music/stage1"));
+            VictoryMusic = new MusicTrack(song("Music/victory"));
 
             // The index in this list is the n of "o<n>" in a level file, so entries are only ever
             // appended. A spawn is a Clone of its prototype, moved to its cell's lower-left corner.

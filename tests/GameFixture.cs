@@ -29,9 +29,9 @@ namespace Grappling_Game.Tests
         /// <summary>
         /// Calls one of Game1's private handlers, as its button would.
         /// </summary>
-        public void Click(string handler)
+        public void Click(string handler, UIButton button = null)
         {
-            typeof(Game1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(Game, new object[] { null });
+            typeof(Game1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(Game, new object[] { button });
         }
 
         public World World

@@ -1,4 +1,6 @@
 using System.IO;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Grappling_Game.Tests
@@ -30,6 +32,27 @@ namespace Grappling_Game.Tests
             fixture.Game.RunOneFrame();
             fixture.Click("OnMainMenuClicked");
             Assert.Equal(GameState.Menu, fixture.Game.State);
+        }
+
+        [Fact]
+        public void ToggleMuteSilencesSoundEffectsButNotTheMusic()
+        {
+            fixture.Click("OnMainMenuClicked");
+            MenuButton mute = new MenuButton("Toggle Mute", null);
+            fixture.Click("OnMuteAudioClicked", mute);
+            try
+            {
+                fixture.Game.RunOneFrame();
+                Assert.Equal(0f, SoundEffect.MasterVolume);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                Assert.Equal("Music/title", MediaPlayer.Queue.ActiveSong.Name);
+                Assert.False(MediaPlayer.IsMuted);
+                Assert.Equal(MusicTrack.MasterVolume, MediaPlayer.Volume);
+            }
+            finally
+            {
+                fixture.Click("OnMuteAudioClicked", mute);
+            }
         }
 
         [Fact]
