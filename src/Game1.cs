@@ -29,9 +29,9 @@ namespace Grappling_Game
         {
             get
             {
-                // A playlist's last level takes priority over the fixed run. Without a playlist,
-                // only the final entry of Levels counts as the last level.
-                if (Playlist != null)
+                // A playlist level is last when it ends the playlist. Any other level, even while a
+                // playlist is chosen, is last when it is the final entry of Levels.
+                if (Playlist != null && level.Location == LevelLocation.Playlist)
                 {
                     return Playlist.LastLevel == level.LevelID;
                 }

@@ -242,7 +242,15 @@ namespace Grappling_Game.Tests
             Assert.Equal("Second Wind", Game.CurrentLevel);
             Game.Playlist.NextLevel();
             Assert.Equal("playlist-level-select", Game.CurrentLevel);
+
+            // With a playlist still chosen, the last normal level leads back to level select.
+            Game.IsFullPlaythrough = false;
+            Game.NextLevel(Game.Levels[Game.Levels.Length - 1]);
+            Game.SetGameState(GameState.LevelComplete);
+            fixture.Click("OnContinueClicked");
+            Assert.Equal("level-select", Game.CurrentLevel);
             Game.Playlist = null;
+            Game.SetGameState(GameState.Menu);
         }
 
         [Fact]
