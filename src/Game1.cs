@@ -179,9 +179,9 @@ namespace Grappling_Game
             LevelScores = new Dictionary<string, Scores>();
             ScoreFilePath = "Content" + OSInfo.FilepathDelimiter + "scores.sav";
             // Each line of the score file is "levelID;seconds;noDamage", split on ';'.
-            // LevelCompleteSequence writes the same shape back, so the key must not contain ';'. A
-            // line with fewer than three fields, or with an unparsable number or bool, throws
-            // here. A duplicate level ID also throws, because Add rejects repeated keys.
+            // LevelCompleteSequence writes the same shape back. The two values are the last two
+            // fields, so a level ID may itself contain ';'. A line with fewer than two fields, or
+            // with an unparsable number or bool, throws here. A duplicate level ID also throws, because Add rejects repeated keys.
             if (File.Exists(ScoreFilePath))
             {
                 StreamReader sr = new StreamReader(File.OpenRead(ScoreFilePath));
@@ -189,8 +189,8 @@ namespace Grappling_Game
                 while ((line = sr.ReadLine()) != null)
                 {
                     string[] split = line.Split(';');
-                    Scores score = new Scores(Convert.ToDouble(split[1]), Convert.ToBoolean(split[2]));
-                    LevelScores.Add(split[0], score);
+                    Scores score = new Scores(Convert.ToDouble(split[split.Length - 2]), Convert.ToBoolean(split[split.Length - 1]));
+                    LevelScores.Add(string.Join(";", split, 0, split.Length - 2), score);
                 }
                 sr.Close();
             }

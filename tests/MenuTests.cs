@@ -63,6 +63,22 @@ namespace Grappling_Game.Tests
             Assert.Equal(3, split.Length);
             Assert.Equal(83.5, System.Convert.ToDouble(split[1]));
             Assert.True(System.Convert.ToBoolean(split[2]));
+
+            // A custom level's name may hold ';', and the game still starts.
+            Game1 game = fixture.Game;
+            string saved = File.ReadAllText(game.ScoreFilePath);
+            var levelScores = game.LevelScores;
+            try
+            {
+                File.WriteAllText(game.ScoreFilePath, "Semi;colon;" + scores + "\n");
+                typeof(Game1).GetMethod("LoadContent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game, null);
+                Assert.Equal(83.5, game.LevelScores["Semi;colon"].Time);
+            }
+            finally
+            {
+                File.WriteAllText(game.ScoreFilePath, saved);
+                game.LevelScores = levelScores;
+            }
         }
     }
 }
