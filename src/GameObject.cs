@@ -554,10 +554,9 @@ namespace Grappling_Game
         /// <returns>A clone of the GameObject.</returns>
         public virtual object Clone()
         {
-            // The clone receives the same Collider and Mover instances. Its constructor calls
-            // SetParent on that collider and sets Mover.Obj, so both then refer to the clone
-            // rather than to this object.
-            return new GameObject(Texture, Position, Size, ColorTint, Collider, Direction, Mover);
+            // The clone receives copies of the Collider and Mover, which its constructor binds to
+            // the clone, so this object keeps its own.
+            return new GameObject(Texture, Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone(), Direction, Mover.Clone());
         }
     }
 }

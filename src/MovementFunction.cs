@@ -68,6 +68,14 @@ namespace Grappling_Game
         }
 
         /// <summary>
+        /// A copy with the same state and settings, for a cloned object to bind to itself.
+        /// </summary>
+        public MovementFunction Clone()
+        {
+            return (MovementFunction)MemberwiseClone();
+        }
+
+        /// <summary>
         /// An impulse: changes Velocity by force / Mass at once.
         /// </summary>
         public void AddForce(Vector2 force)

@@ -74,6 +74,12 @@ namespace Grappling_Game.Tests
             // The text tile's message comes from its complex string.
             Play("Old Warehouse");
             Assert.Contains(fixture.World.FindObjectsOfType<GameObject>(), o => o.GetType().Name == "TextTileGO" && ((string)Get(o, "Message")).Contains("Space"));
+
+            GameObject original = new GameObject(null, Vector2.Zero, Vector2.One, Color.White, new Collider(Vector2.Zero, Vector2.One), Vector2.UnitX, 1f, 0.3f);
+            GameObject clone = (GameObject)original.Clone();
+            Assert.Same(original, original.Collider.Parent);
+            Assert.Same(original, original.Mover.Obj);
+            Assert.Same(clone, clone.Collider.Parent);
         }
 
         [Fact]
