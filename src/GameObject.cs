@@ -441,15 +441,15 @@ namespace Grappling_Game
             Properties.Add("wth", new EditableProperty<FloatWrapper, float>(this, new FloatWrapper(Size.X), "Width", "wth", (float f) =>
                {
                    SetSize(new Vector2(f, Size.Y));
-               }, new float[] { 0, 32 }));
+               }, new float[] { 1E-4f, 32 }));
             Properties.Add("hgt", new EditableProperty<FloatWrapper, float>(this, new FloatWrapper(Size.Y), "Height", "hgt", (float f) =>
                {
                    SetSize(new Vector2(Size.X, f));
-               }, new float[] { 0, 32 }));
+               }, new float[] { 1E-4f, 32 }));
             // The stored angle is derived only when Direction is exactly unit length, otherwise it
-            // falls back to 0. For (1, 0), acos(1) = 0 gives 0 degrees.
+            // falls back to 0. It runs from 0 to 360: (1, 0) gives 0 degrees and (0, -1) 270.
             Properties.Add("rot", new EditableProperty<FloatWrapper, float>(this, new FloatWrapper(Directional && Direction.Length() == 1 ?
-                Utility.RadToDeg((float)(Math.Sign(Direction.X) * Math.Acos(Vector2.Dot(Vector2.UnitX, Direction)))) : 0), "Rotation", "rot", (float f) =>
+                (Utility.RadToDeg((float)Math.Atan2(Direction.Y, Direction.X)) + 360) % 360 : 0), "Rotation", "rot", (float f) =>
                {
                    // The angle is turned back into a unit vector, so 90 degrees gives roughly (0,
                    // 1). The Direction setter keeps it normalized.

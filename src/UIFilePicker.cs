@@ -14,7 +14,7 @@ namespace Grappling_Game
     {
         private UIScrollView filePicker;
         /// <summary>
-        /// Parallel to the file buttons, same order, so a display name can be mapped back to the
+        /// Parallel to the file buttons, same order, so a file button can be mapped back to the
         /// real file name.
         /// </summary>
         private string[] fileNames; //true file names with their extensions
@@ -293,10 +293,10 @@ namespace Grappling_Game
             string trueFilename = null;
             if (hideFileExtensions)
             {
-                //search for the given "simple" filename, and extract the true one from that
+                //find the clicked button among the file buttons, which come last in the list and in the order of fileNames
                 for (int i = 0; i < fileNames.Length; i++)
                 {
-                    if (fileNames[i].StartsWith(filenameSelected))
+                    if (filePicker.Items[filePicker.Items.Length - fileNames.Length + i] == b)
                     {
                         trueFilename = fileNames[i];
                         break;

@@ -56,12 +56,12 @@ namespace Grappling_Game
                 itemRelativeDistances[x] = items[x].Position.Y - items[x - 1].Position.Y;
             }
 
-            maxScroll = items.Length - 1;
+            maxScroll = 0;
             int heightTracker = 0;
             float heightTrackerFloat = 0f;
             // Walks upward from the last item until the items no longer fit, so that maxScroll is
-            // the first start index that fills the view.
-            for (int x = maxScroll; x >= 0; x--)
+            // the first start index that fills the view; when all of them fit it stays 0.
+            for (int x = items.Length - 1; x >= 0; x--)
             {
                 heightTracker++;
                 heightTrackerFloat += items[x].Rect.Height + 1;

@@ -225,6 +225,44 @@ namespace Grappling_Game.Tests
             GameObject loaded = new GameObject(null, Vector2.Zero, Vector2.One, Color.White, null);
             loaded.ComplexSetup(tinted.ToString());
             Assert.Equal(Color.Red, loaded.ColorTint);
+
+            foreach (var (direction, degrees) in new[] { (Vector2.UnitX, 0f), (Vector2.UnitY, 90f), (-Vector2.UnitX, 180f), (-Vector2.UnitY, 270f) })
+            {
+                GameObject turned = new GameObject(null, Vector2.Zero, Vector2.One, Color.White, null, direction, MovementFunction.Locked(new GameObject()));
+                turned.PropertySetup();
+                Assert.Equal(degrees, ((EditableProperty<FloatWrapper, float>)turned.Properties["rot"]).Value, 3);
+            }
+
+            GameObject sized = new GameObject(null, Vector2.Zero, Vector2.One, Color.White, new Collider(Vector2.Zero, Vector2.One), true);
+            sized.PropertySetup();
+            sized.Properties["wth"].ChangeValue(0f);
+            sized.Properties["wth"].ChangeValue(2f);
+            Assert.Equal(2f, sized.Collider.LocalRect.Width);
+        }
+
+        [Fact]
+        public void AListThatFitsDoesNotScrollAndThePickerReturnsTheClickedFile()
+        {
+            UIScrollView fits = new UIScrollView(0, 0, 100, 200, Color.White, true, false, true,
+                new[] { new UIObject(ResourceManager.SinglePixelTexture, 0, 0, 80, 10, Color.White), new UIObject(ResourceManager.SinglePixelTexture, 0, 0, 80, 10, Color.White) });
+            Assert.Equal(0, typeof(UIScrollView).GetField("maxScroll", Private).GetValue(fits));
+
+            string dir = Path.Combine(Path.GetTempPath(), "picker test");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "Rooftop Run.lvl"), "");
+                File.WriteAllText(Path.Combine(dir, "Rooftop.lvl"), "");
+                string picked = null;
+                UIFilePicker picker = new UIFilePicker(0, 0, 400, 8, dir, name => picked = name, false, true, FilenameOptions.Name, "lvl");
+                UIScrollView list = (UIScrollView)typeof(UIFilePicker).GetField("filePicker", Private).GetValue(picker);
+                Call(picker, "OnFilePick", list.Items.First(b => ((UITextButton)b).Text == "Rooftop"));
+                Assert.Equal("Rooftop.lvl", picked);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
