@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Grappling_Game
 {
@@ -104,8 +105,9 @@ namespace Grappling_Game
 
         public override string ToString()
         {
-            // The leading bracket is never closed here.
-            return "[" + ID + "|" + Utility.RemoveSpaces(Value.ToString());
+            // The leading bracket is never closed here. Numbers are written with a '.', whatever
+            // the culture, so that level files read the same everywhere.
+            return "[" + ID + "|" + Utility.RemoveSpaces(Convert.ToString(Value, CultureInfo.InvariantCulture));
         }
 
         public override bool TryParse(string value, out object result)

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Grappling_Game
 {
     public class FloatWrapper : IParser<float>
@@ -11,7 +13,7 @@ namespace Grappling_Game
 
         public bool TryParse(string value, out float result)
         {
-            return float.TryParse(value, out result);
+            return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
         }
 
         public float Cast(object o)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -824,7 +825,7 @@ namespace Grappling_Game
                     continue;
                 }
 
-                string wanted = "[" + property.ID + "|" + Utility.RemoveSpaces(value == null ? "" : value.ToString());
+                string wanted = "[" + property.ID + "|" + Utility.RemoveSpaces(value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture));
                 if (value == null || property.ToString() == wanted)
                     continue;
                 property.ChangeValue(value);

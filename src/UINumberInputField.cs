@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
+using System.Globalization;
 
 namespace Grappling_Game
 {
@@ -14,14 +15,14 @@ namespace Grappling_Game
             get
             {
                 float result;
-                if (float.TryParse(enteredText, out result))
+                if (float.TryParse(enteredText, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                     return result;
                 else
                 {
                     // Text that can't be parsed is reset to 0, or to minValue when that is higher,
                     // and this happens as a side effect of reading.
                     float newVal = Math.Max(0, minValue);
-                    enteredText = newVal.ToString();
+                    enteredText = newVal.ToString(CultureInfo.InvariantCulture);
                     return newVal;
                 }
             }
@@ -50,7 +51,7 @@ namespace Grappling_Game
             this.maxValue = maxValue;
 
             defaultValue = MathHelper.Clamp(defaultValue, minValue, maxValue);
-            enteredText = defaultValue.ToString();
+            enteredText = defaultValue.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -81,9 +82,9 @@ namespace Grappling_Game
             // Value's getter can rewrite enteredText before the comparison, so an unparseable
             // value becomes max(0, minValue) before the limits are checked.
             if (Value < minValue)
-                enteredText = minValue.ToString();
+                enteredText = minValue.ToString(CultureInfo.InvariantCulture);
             else if (Value > maxValue)
-                enteredText = maxValue.ToString();
+                enteredText = maxValue.ToString(CultureInfo.InvariantCulture);
             onValueEntered.Invoke(Value);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -126,6 +127,23 @@ namespace Grappling_Game.Tests
             finally
             {
                 Level.Delete("editor test");
+            }
+
+            // Typed with a dot where the culture's decimal separator is a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Call(editor, "OpenPropertiesPopup", new Point(2, 1));
+                fields = (List<KeyValuePair<EditableProperty, UIObject>>)Get(editor, "propertyFields");
+                typed.SetValue(fields.First(f => f.Key.ID == "tscl").Value, "1.25");
+                Call(editor, "ApplyProperties");
+                Assert.Contains("[tscl|1.25", editor.Level.GetComplexString(2, 1));
+                Assert.Equal("[psp|0.03", World.Complexify(Prototype("GrapplePoint"), "[psp|0.03").Properties["psp"].ToString());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
