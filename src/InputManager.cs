@@ -160,15 +160,14 @@ namespace Grappling_Game
             KeyBuffer keyBuffer = new KeyBuffer(key, frames);
             int index;
 
-            // IndexOf uses struct equality, which includes Frames, so this matches only an entry
-            // with the same key and the same frame count.
-            if ((index = keyBuffers.IndexOf(keyBuffer)) != -1) //If the key buffer already exists, updates the number of frames it exists.
+            // An entry for the same key is matched whatever its frame count, so each key is
+            // buffered at most once.
+            if ((index = keyBuffers.FindIndex(b => b.Key == key)) != -1) //If the key buffer already exists, updates the number of frames it exists.
             {
                 keyBuffers[index] = keyBuffer;
             }
             else //Otherwise adds it.
             {
-                // Otherwise a second entry for the same key can be added.
                 keyBuffers.Add(keyBuffer);
             }
         }

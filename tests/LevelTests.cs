@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Grappling_Game.Tests
@@ -91,6 +92,14 @@ namespace Grappling_Game.Tests
                 fixture.World.Update();
             Assert.True(player.Grounded);
             Assert.Equal(2f, player.Position.Y, 1);
+
+            // A jump pressed twice before landing is buffered once, and used once.
+            while (InputManager.GetBufferedKey(Keys.Space)) { }
+            InputManager.BufferKey(Keys.Space, 5);
+            InputManager.Update();
+            InputManager.BufferKey(Keys.Space, 5);
+            Assert.True(InputManager.GetBufferedKey(Keys.Space));
+            Assert.False(InputManager.GetBufferedKey(Keys.Space));
         }
 
         [Fact]
