@@ -99,7 +99,7 @@ namespace Grappling_Game
             for (int i = 0; i < levels.Count; i++)
             {
                 // Predefine indices
-                int j = rng.Next(levels.Count);
+                int j = rng.Next(i, levels.Count);
                 string tmp = levels[j];
                 levels[j] = levels[i];
                 levels[i] = tmp;
@@ -135,14 +135,20 @@ namespace Grappling_Game
             Directory.CreateDirectory("Content/Levels/Playlists/" + title);
 
             StreamWriter writer = new StreamWriter(new FileStream("Content/Levels/Playlists/" + title + "/Order.txt", FileMode.Create));
-            foreach (string level in levels)
+            try
             {
-                writer.WriteLine(level);
-                // Each listed level must exist as a .lvl in Custom Levels; File.Move throws
-                // otherwise, and Order.txt is left with only the lines written so far.
-                File.Move("Content/Levels/Custom Levels/" + level + ".lvl", "Content/Levels/Playlists/" + title + "/" + level + ".lvl");
+                foreach (string level in levels)
+                {
+                    writer.WriteLine(level);
+                    // Each listed level must exist as a .lvl in Custom Levels; File.Move throws
+                    // otherwise, and Order.txt is left with only the lines written so far.
+                    File.Move("Content/Levels/Custom Levels/" + level + ".lvl", "Content/Levels/Playlists/" + title + "/" + level + ".lvl");
+                }
             }
-            writer.Close();
+            finally
+            {
+                writer.Close();
+            }
         }
 
         // Deletes the playlist's ordering: essentially un-lists its directory and Order.txt file,

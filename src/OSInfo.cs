@@ -63,6 +63,7 @@ namespace Grappling_Game
                             controlKeys[1] = Keys.RightControl;
                             return controlKeys;
                         default:
+                            controlKeys = null;
                             throw new SystemException("Unknown or unsupported OS");
                     }
                 }

@@ -274,6 +274,7 @@ namespace Grappling_Game
                             if (cooldownTimer == 1)
                             {
                                 ParentWorld.Remove(attack);
+                                attack = null;
                             }
                             cooldownTimer--;
                         }

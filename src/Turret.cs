@@ -178,6 +178,7 @@ namespace Grappling_Game
                         else if (shotDelay == 0)
                         {
                             chargingSoundInstance.Stop();
+                            chargingSoundInstance.Dispose();
                             ResourceManager.TurretFireSound.Play();
                             shotDelay--;
                         }

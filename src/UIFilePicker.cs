@@ -241,7 +241,7 @@ namespace Grappling_Game
             {
                 //get the parent directory:
                 string parent;
-                int index = this.CurrentDir.LastIndexOf(OSInfo.FilepathDelimiter); //find the last '\\' index and cut from there
+                int index = this.CurrentDir.TrimEnd(OSInfo.FilepathDelimiter).LastIndexOf(OSInfo.FilepathDelimiter); //find the last '\\' index, past a trailing one, and cut from there
                 // Cutting at the last delimiter gives the parent path; GetParent is used only when
                 // no delimiter is present.
                 if (index != -1)

@@ -70,6 +70,9 @@ namespace Grappling_Game
                 onSelect.Invoke(Value);
                 return;
             }
+            // A release anywhere else ends the press, so only a fresh press on the row counts.
+            if (InputManager.GetMouseButtonUp(MouseButtons.Left))
+                pressed = false;
         }
 
         public override void Draw(SpriteBatch sb)
