@@ -181,7 +181,8 @@ namespace Grappling_Game
             // Each line of the score file is "levelID;seconds;noDamage", split on ';'.
             // LevelCompleteSequence writes the same shape back. The two values are the last two
             // fields, so a level ID may itself contain ';'. A line with fewer than two fields, or
-            // with an unparsable number or bool, throws here. A duplicate level ID also throws, because Add rejects repeated keys.
+            // with an unparsable number or bool, throws here. A duplicate level ID also throws,
+            // because Add rejects repeated keys.
             if (File.Exists(ScoreFilePath))
             {
                 StreamReader sr = new StreamReader(File.OpenRead(ScoreFilePath));
