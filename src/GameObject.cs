@@ -513,12 +513,12 @@ namespace Grappling_Game
                 {
                     string[] pair = property.Split('|');
                     //If property is invalid, crashes occur
-                    EditableProperty l = Properties[pair[0]];
+                    EditableProperty editable = Properties[pair[0]];
                     object val;
                     // A value that fails to parse is ignored, so that property keeps the value
                     // PropertySetup gave it.
-                    if (l.TryParse(pair[1], out val))
-                        l.ChangeValue(val);
+                    if (editable.TryParse(pair[1], out val))
+                        editable.ChangeValue(val);
                 }
             }
         }

@@ -334,8 +334,8 @@ namespace Grappling_Game
       // solid. usedTiles keeps later scans from starting a new rectangle on a tile that is already
       // covered.
       bool[,] usedTiles = new bool[Height, Width];
-      int c1R1, c1R2, c2R1, c2R2;
-      c1R1 = c1R2 = c2R1 = c2R2 = -1;
+      int yMin, xMin, yMax, xMax;
+      yMin = xMin = yMax = xMax = -1;
 
       // For every position in the level...
       for (int i = 0; i < Height; ++i)
@@ -346,29 +346,29 @@ namespace Grappling_Game
           if (foregroundTiles[i, j] != -1 && !usedTiles[i, j])
           {
             // Generate the collider
-            if (c1R1 == -1)
+            if (yMin == -1)
             {
-              c1R1 = c2R1 = i;
-              c1R2 = c2R2 = j;
+              yMin = yMax = i;
+              xMin = xMax = j;
               usedTiles[i, j] = true;
 
               // Extends the current rectangle right until it reaches empty space, the level edge
               // or a tile already taken.
-              while (c2R2 + 1 < Width && foregroundTiles[c2R1, c2R2 + 1] != -1 && !usedTiles[c2R1, c2R2 + 1])
+              while (xMax + 1 < Width && foregroundTiles[yMax, xMax + 1] != -1 && !usedTiles[yMax, xMax + 1])
               {
-                ++c2R2;
-                usedTiles[c2R1, c2R2] = true;
+                ++xMax;
+                usedTiles[yMax, xMax] = true;
               }
 
               bool rowUsable = true;
-              // A lower row is added only if every column from c1R2 to c2R2 is solid in it, so
+              // A lower row is added only if every column from xMin to xMax is solid in it, so
               // each rectangle stays fully filled.
-              while (rowUsable && c2R1 != Height - 1)
+              while (rowUsable && yMax != Height - 1)
               {
                 rowUsable = true;
-                for (int a = c1R2; a <= c2R2; ++a)
+                for (int a = xMin; a <= xMax; ++a)
                 {
-                  if (foregroundTiles[c2R1 + 1, a] == -1)
+                  if (foregroundTiles[yMax + 1, a] == -1)
                   {
                     rowUsable = false;
                     break;
@@ -377,9 +377,9 @@ namespace Grappling_Game
 
                 if (rowUsable)
                 {
-                  ++c2R1;
-                  for (int a = c1R2; a <= c2R2; ++a)
-                    usedTiles[c2R1, a] = true;
+                  ++yMax;
+                  for (int a = xMin; a <= xMax; ++a)
+                    usedTiles[yMax, a] = true;
                 }
               }
             }
@@ -391,48 +391,48 @@ namespace Grappling_Game
                 // Rectangles touching the top row get 50 extra tiles of height, and ones touching
                 // the bottom row are moved down 50 and made 50 taller. The shape then runs past
                 // the stage edge. For example, rows 0..2 over columns 3..5 give a size of (3, 53).
-                if (c1R1 == 0)
-                  colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
-                else if (c2R1 == Height - 1)
-                  colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1 - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
+                if (yMin == 0)
+                  colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
+                else if (yMax == Height - 1)
+                  colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
                 else
-                  colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 1)), true));
-                c1R1 = i;
-                c1R2 = j;
-                c2R1 = i;
-                c2R2 = j;
+                  colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 1)), true));
+                yMin = i;
+                xMin = j;
+                yMax = i;
+                xMax = j;
               }
               else
-                ++c2R2;
+                ++xMax;
             }
           }
-          else if (c1R1 != -1)
+          else if (yMin != -1)
           {
             // We need to have empty boundaries for our colliders to make them not collide with one another, so we adjust the size of the collider based on whether it's on the edge or not
-            if (c1R1 == 0)
-              colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
-            else if (c2R1 == Height - 1)
-              colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1 - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
+            if (yMin == 0)
+              colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
+            else if (yMax == Height - 1)
+              colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
             else
-              colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c2R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 1)), true));
+              colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMax), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 1)), true));
 
-            c1R1 = -1;
-            c1R2 = -1;
-            c2R1 = -1;
-            c2R2 = -1;
+            yMin = -1;
+            xMin = -1;
+            yMax = -1;
+            xMax = -1;
           }
         }
       }
 
       // Add the last collider if it needs to be added
-      if (c1R1 != -1)
+      if (yMin != -1)
       {
-        if (c1R1 == 0)
-          colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c1R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
-        else if (c2R1 == Height - 1)
-          colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c1R1 - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 51)), true));
+        if (yMin == 0)
+          colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMin), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
+        else if (yMax == Height - 1)
+          colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMin - 50), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 51)), true));
         else
-          colliders.Add(new GameObject(null, new Vector2(c1R2, Height - 1 - c1R1), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(c2R2 - c1R2 + 1, c2R1 - c1R1 + 1)), true));
+          colliders.Add(new GameObject(null, new Vector2(xMin, Height - 1 - yMin), Vector2.One, Color.White, new Collider(Vector2.Zero, new Vector2(xMax - xMin + 1, yMax - yMin + 1)), true));
       }
 
       // Create colliders for the edges of the level

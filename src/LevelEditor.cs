@@ -475,14 +475,14 @@ namespace Grappling_Game
         /// </summary>
         private void OnTestClicked(UIButton button)
         {
-            int player = ResourceManager.GameObjects.FindIndex(o => o is Player);
+            int playerIndex = ResourceManager.GameObjects.FindIndex(o => o is Player);
             bool placed = false;
             for (int row = 0; row < Level.Height; row++)
                 for (int column = 0; column < Level.Width; column++)
-                    placed |= player != -1 && Level.GetSpawnValue(column, row) == player;
+                    placed |= playerIndex != -1 && Level.GetSpawnValue(column, row) == playerIndex;
             if (!placed)
             {
-                ShowMessage("Place a player (object " + player + ") before testing");
+                ShowMessage("Place a player (object " + playerIndex + ") before testing");
                 return;
             }
 

@@ -78,12 +78,12 @@ namespace Grappling_Game
             }
             // 75 is padding added to the wider of title and widest element; for example a 300 wide
             // title over 200 wide buttons gives a 375 wide panel.
-            float bgPanelSize = Math.Max(titleSize.X, maxWidth) + 75f;
+            float bgPanelWidth = Math.Max(titleSize.X, maxWidth) + 75f;
             switch (alignment)
             {
                 case MenuAlignment.Left:
                     titlePosition = new Vector2(20f, 67f);
-                    bgRect = new FloatRect(0, 0, bgPanelSize, ParentWorld.ViewportHeight);
+                    bgRect = new FloatRect(0, 0, bgPanelWidth, ParentWorld.ViewportHeight);
                     for(int i = 0; i < uiElements.Length; i++)
                     {
                         // Elements sit in one column starting 240 below the top, 40 apart, so
@@ -96,7 +96,7 @@ namespace Grappling_Game
                     // For a 1280 wide viewport and a 400 wide title, x = 440; the cast to int
                     // keeps the title on a whole pixel.
                     titlePosition = new Vector2((int)(ParentWorld.ViewportWidth - titleSize.X) / 2, 67f);
-                    bgRect = new FloatRect((ParentWorld.ViewportWidth - bgPanelSize) / 2f, 0, bgPanelSize, ParentWorld.ViewportHeight);
+                    bgRect = new FloatRect((ParentWorld.ViewportWidth - bgPanelWidth) / 2f, 0, bgPanelWidth, ParentWorld.ViewportHeight);
                     for (int i = 0; i < uiElements.Length; i++)
                     {
                         uiElements[i].Position = new Vector2((ParentWorld.ViewportWidth - uiElements[i].Size.X) / 2f, 240 + 40 * i);
@@ -105,7 +105,7 @@ namespace Grappling_Game
 
                 case MenuAlignment.Right:
                     titlePosition = new Vector2(ParentWorld.ViewportWidth - (int)titleSize.X - 20, 67f);
-                    bgRect = new FloatRect(ParentWorld.ViewportWidth - bgPanelSize, 0, bgPanelSize, ParentWorld.ViewportHeight);
+                    bgRect = new FloatRect(ParentWorld.ViewportWidth - bgPanelWidth, 0, bgPanelWidth, ParentWorld.ViewportHeight);
                     for (int i = 0; i < uiElements.Length; i++)
                     {
                         uiElements[i].Position = new Vector2(ParentWorld.ViewportWidth - uiElements[i].Size.X - 25f, 240 + 40 * i);

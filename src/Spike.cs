@@ -50,7 +50,7 @@ namespace Grappling_Game
             List<GameObject> hazardColliders = new List<GameObject>();
             // Shrinks each collider by 0.1 on every side, so a 2x1 spike run gets a 1.8x0.8 hazard
             // area offset by 0.1.
-            Vector2 CenterOnlyOneThreeOffset = new Vector2(0.1f);
+            Vector2 colliderInset = new Vector2(0.1f);
 
             for (int y = 0; y < level.Height; y++)
             {
@@ -111,7 +111,7 @@ namespace Grappling_Game
                             if (x == 0)
                             {
                                 hazardColliders.Add(new GameObject(null, new Vector2(xMin, level.Height - 1 - yMax), Vector2.One, Color.White,
-                                    new Collider(CenterOnlyOneThreeOffset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - CenterOnlyOneThreeOffset * 2,
+                                    new Collider(colliderInset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - colliderInset * 2,
                                     ColliderTag.HazardSurface, false), true));
                                 yMin = y;
                                 xMin = x;
@@ -127,7 +127,7 @@ namespace Grappling_Game
                     else if (yMin != -1)
                     {
                         hazardColliders.Add(new GameObject(null, new Vector2(xMin, level.Height - 1 - yMax), Vector2.One, Color.White,
-                            new Collider(CenterOnlyOneThreeOffset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - CenterOnlyOneThreeOffset * 2,
+                            new Collider(colliderInset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - colliderInset * 2,
                             ColliderTag.HazardSurface, false), true));
                         yMin = -1;
                         xMin = -1;
@@ -140,7 +140,7 @@ namespace Grappling_Game
             if (yMin != -1)
             {
                 hazardColliders.Add(new GameObject(null, new Vector2(xMin, level.Height - 1 - yMin), Vector2.One, Color.White,
-                    new Collider(CenterOnlyOneThreeOffset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - CenterOnlyOneThreeOffset * 2,
+                    new Collider(colliderInset, new Vector2(xMax - xMin + 1, yMax - yMin + 1) - colliderInset * 2,
                     ColliderTag.HazardSurface, false), true));
             }
 

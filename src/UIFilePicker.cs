@@ -12,7 +12,7 @@ namespace Grappling_Game
     /// </summary>
     public class UIFilePicker : UIObject
     {
-        private UIScrollView filePicker;
+        private UIScrollView fileList;
         /// <summary>
         /// Parallel to the file buttons, same order, so a file button can be mapped back to the
         /// real file name.
@@ -197,7 +197,7 @@ namespace Grappling_Game
             }
 
             //finally assign the scroll view object:
-            filePicker = new UIScrollView(xPos, yPos, width, scrollViewHeight, //include some padding for the max displayed value
+            fileList = new UIScrollView(xPos, yPos, width, scrollViewHeight, //include some padding for the max displayed value
                 Color.LightGray, true, false, true, uiobjects);
         }
 
@@ -260,7 +260,7 @@ namespace Grappling_Game
                 }
 
                 //reinitialize this UIFilePicker from the perspective of the parent
-                Init((int)Rect.X, (int)Rect.Y, (int)Rect.Width, (int)filePicker.Rect.Height, //ignore initial padding
+                Init((int)Rect.X, (int)Rect.Y, (int)Rect.Width, (int)fileList.Rect.Height, //ignore initial padding
                     parent); //explore the parent fold
             }
             else //insert the chosen directory into the full path and repeat the process
@@ -274,7 +274,7 @@ namespace Grappling_Game
                 newdir += buttonSelected.Text;
 
                 //reinitialize this UIFilePicker from the perspective of the chosen directory
-                Init((int)Rect.X, (int)Rect.Y, (int)Rect.Width, (int)filePicker.Rect.Height, //ignore initial padding
+                Init((int)Rect.X, (int)Rect.Y, (int)Rect.Width, (int)fileList.Rect.Height, //ignore initial padding
                     newdir); //explore that fold
             }
 
@@ -296,7 +296,7 @@ namespace Grappling_Game
                 //find the clicked button among the file buttons, which come last in the list and in the order of fileNames
                 for (int i = 0; i < fileNames.Length; i++)
                 {
-                    if (filePicker.Items[filePicker.Items.Length - fileNames.Length + i] == b)
+                    if (fileList.Items[fileList.Items.Length - fileNames.Length + i] == b)
                     {
                         trueFilename = fileNames[i];
                         break;
@@ -344,16 +344,16 @@ namespace Grappling_Game
 
         public override void Start()
         {
-            filePicker.ParentWorld = this.ParentWorld;
-            filePicker.Start();
+            fileList.ParentWorld = this.ParentWorld;
+            fileList.Start();
         }
 
         public override void Update()
         {
             if (IsActive)
             {
-                //update the filePicker by default
-                filePicker.Update();
+                //update the fileList by default
+                fileList.Update();
             }
         }
 
@@ -361,7 +361,7 @@ namespace Grappling_Game
         {
             if (IsActive)
             {
-                filePicker.Draw(sb);
+                fileList.Draw(sb);
             }
         }
 

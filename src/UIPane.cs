@@ -43,9 +43,9 @@ namespace Grappling_Game
             }
             set
             {
-                // Holds the old position, so value - posChange is the move delta given to every
+                // Holds the old position, so value - oldPosition is the move delta given to every
                 // child.
-                Vector2 posChange = new Vector2(Rect.X, Rect.Y);
+                Vector2 oldPosition = new Vector2(Rect.X, Rect.Y);
                 SetRect(new FloatRect(value.X, value.Y, Rect.Width, Rect.Height));
                 if (items != null)
                 {
@@ -59,7 +59,7 @@ namespace Grappling_Game
                         {
                             if (items[x, y] != null)
                             {
-                                items[x, y].Position += (value - posChange); //repositions the UI by the exact amount this UIPane moved
+                                items[x, y].Position += (value - oldPosition); //repositions the UI by the exact amount this UIPane moved
                             }
                         }
                     }
@@ -255,23 +255,23 @@ namespace Grappling_Game
         public void RefitItems()
         {
             //see the constructor method for the equations within
-            int width = items.GetLength(0);
-            int height = items.GetLength(1);
+            int columns = items.GetLength(0);
+            int rows = items.GetLength(1);
 
             //for resizing the UIPane, update the PaddingNumber
             if (this.AmountOfSpacing != PaddingLevel.None)
             {
                 // Integer division here gives results that can differ from the constructor's
                 // floating-point gap.
-                this.paddingNumber = Math.Max(Math.Min((int)this.Size.X / (int)Math.Pow(width + 1, 2), (int)this.Size.Y / (int)Math.Pow(height + 1, 2)), 2);
+                this.paddingNumber = Math.Max(Math.Min((int)this.Size.X / (int)Math.Pow(columns + 1, 2), (int)this.Size.Y / (int)Math.Pow(rows + 1, 2)), 2);
             }
 
-            float elementWidth = (this.Size.X - this.paddingNumber * (width + 1)) / width;
-            float elementHeight = (this.Size.Y - this.paddingNumber * (height + 1)) / height;
+            float elementWidth = (this.Size.X - this.paddingNumber * (columns + 1)) / columns;
+            float elementHeight = (this.Size.Y - this.paddingNumber * (rows + 1)) / rows;
 
-            for (int x = 0; x < width; x++)
+            for (int x = 0; x < columns; x++)
             {
-                for (int y = 0; y < height; y++)
+                for (int y = 0; y < rows; y++)
                 {
                     UIObject item = items[x, y];
 

@@ -20,7 +20,7 @@ namespace Grappling_Game
             }
         }
         private float curVolume;
-        private UISliderButton sliderToggle;
+        private UISliderButton sliderHandle;
 
         public UISlider(string text, OnButtonClick onButtonClick, float initialVolume)
         {
@@ -28,18 +28,18 @@ namespace Grappling_Game
             curVolume = initialVolume;
             Vector2 textSize = ResourceManager.GameUIFont.MeasureString(text);
             Size = new Vector2((int)textSize.X+6, (int)textSize.Y);
-            sliderToggle = new UISliderButton(onButtonClick, this);
+            sliderHandle = new UISliderButton(onButtonClick, this);
         }
 
         public override void Start()
         {
-            sliderToggle.ParentWorld = ParentWorld;
+            sliderHandle.ParentWorld = ParentWorld;
             SetValue(curVolume);
         }
 
         public override void Update()
         {
-            sliderToggle.Update();
+            sliderHandle.Update();
         }
 
         public void SetValue(float value)
@@ -49,7 +49,7 @@ namespace Grappling_Game
             curVolume = value;
             // The knob travels Rect.Width minus its own width, so at 1 its right edge lines up
             // with the bar's end.
-            sliderToggle.Position = Position + new Vector2(curVolume * (Rect.Width - sliderToggle.Rect.Width), 0);
+            sliderHandle.Position = Position + new Vector2(curVolume * (Rect.Width - sliderHandle.Rect.Width), 0);
         }
 
         public override void OnWindowResized()
@@ -65,8 +65,8 @@ namespace Grappling_Game
                 0f, Vector2.Zero, 0.75f, SpriteEffects.None, Layers.UIText);
             ParentWorld.DrawRectFilled(sb, Space.Viewport, SliderRect, Color.DarkSlateBlue * 0.65f, Layers.UI);
             // The filled part runs from the bar's left edge to the knob's left edge.
-            ParentWorld.DrawRectFilled(sb, Space.Viewport, new FloatRect(SliderRect.X, SliderRect.Y, sliderToggle.Rect.X - SliderRect.X, SliderRect.Height), Color.CornflowerBlue * 0.7f, Layers.UI);
-            sliderToggle.Draw(sb);
+            ParentWorld.DrawRectFilled(sb, Space.Viewport, new FloatRect(SliderRect.X, SliderRect.Y, sliderHandle.Rect.X - SliderRect.X, SliderRect.Height), Color.CornflowerBlue * 0.7f, Layers.UI);
+            sliderHandle.Draw(sb);
             ParentWorld.DrawRect(sb, Space.Viewport, SliderRect, 1f, Color.LightGray, Layers.UI);
             ParentWorld.DrawLine(sb, Space.Viewport, new Vector2(SliderRect.X, SliderRect.Top + 1), new Vector2(SliderRect.Right, SliderRect.Top + 1), 1, Color.Black, Layers.UI);
         }

@@ -273,7 +273,7 @@ namespace Grappling_Game.Tests
                 File.WriteAllText(Path.Combine(dir, "Rooftop.lvl"), "");
                 string picked = null;
                 UIFilePicker picker = new UIFilePicker(0, 0, 400, 8, dir, name => picked = name, false, true, FilenameOptions.Name, "lvl");
-                UIScrollView list = (UIScrollView)typeof(UIFilePicker).GetField("filePicker", Private).GetValue(picker);
+                UIScrollView list = (UIScrollView)typeof(UIFilePicker).GetField("fileList", Private).GetValue(picker);
                 Call(picker, "OnFilePick", list.Items.First(b => ((UITextButton)b).Text == "Rooftop"));
                 Assert.Equal("Rooftop.lvl", picked);
             }
