@@ -122,7 +122,7 @@ namespace Grappling_Game
             else if (breakTimer > 0)
             {
                 foreach (GlassFragment f in fragments)
-                    f.Draw(sb, ParentWorld, 0.9f * (((float)breakTimer) / 60f));
+                    f.Draw(sb, ParentWorld, 0.9f * (breakTimer / 60f));
             }
         }
 

@@ -257,7 +257,7 @@ namespace Grappling_Game
             // The editor world is kept aside so SetGameState can restore it when testing ends. The
             // test plays in a separate World that shares the same Level object.
             levelEditorWorld = (LevelEditor)world;
-            level = ((LevelEditor)world).Level;
+            level = levelEditorWorld.Level;
             world = new World(this, 64, new PhysicsManager(new Vector2(0f, -0.01f)), new Vector2(5, 5), 0.4f);
             world.Add(level);
             level.GenerateColliders();

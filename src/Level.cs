@@ -914,9 +914,7 @@ namespace Grappling_Game
             // Draw foreground tiles
             if (foregroundTiles[i, j] != -1)
             {
-              Color tileColor = Color.White;
-
-              ParentWorld.DrawSprite(sb, Space.World, ResourceManager.ForegroundTiles[foregroundTiles[i, j]], new Vector2(j, Height - 1 - i), Vector2.One, tileColor, SpriteEffects.None, Layers.Foreground);
+              ParentWorld.DrawSprite(sb, Space.World, ResourceManager.ForegroundTiles[foregroundTiles[i, j]], new Vector2(j, Height - 1 - i), Vector2.One, Color.White, SpriteEffects.None, Layers.Foreground);
             }
 
             if (drawFlags && flags[i, j] != "")

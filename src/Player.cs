@@ -709,8 +709,7 @@ namespace Grappling_Game
         {
             // Drag is passed as AirDrag * 3, which undoes the third applied in Update. It is only
             // exact while air drag has its unheld value.
-            Player p = new Player(Position, Size, ColorTint, (Collider) this.Collider.Clone(), Mover.Mass, Mover.AirDrag * 3f);
-            return p;
+            return new Player(Position, Size, ColorTint, (Collider) this.Collider.Clone(), Mover.Mass, Mover.AirDrag * 3f);
         }
     }
 }

@@ -144,8 +144,7 @@ namespace Grappling_Game
         {
             // The clone gets the default message and text style. Message, DrawTile and text
             // settings are not copied.
-            TextTileGO obj = new TextTileGO(tileIndex, Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone(), spriteFont);
-            return obj;
+            return new TextTileGO(tileIndex, Position, Size, ColorTint, Collider == null ? null : (Collider)Collider.Clone(), spriteFont);
         }
     }
 }

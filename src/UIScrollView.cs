@@ -39,7 +39,7 @@ namespace Grappling_Game
             this.hasMargins = hasMargins;
             itemsTotalHeight = 0;
             // Each item contributes its height plus a 1-pixel gap.
-            foreach (UIObject obj in (UIObject[])items)
+            foreach (UIObject obj in items)
                 itemsTotalHeight += obj.Rect.Height + 1;
 
             int itemXPosition = xPos + (hasMargins ? 4 : 0) + (scrollBarOnRight

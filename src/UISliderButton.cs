@@ -22,7 +22,7 @@ namespace Grappling_Game
         {
             this.parentSlider = parentSlider;
             this.Size = new Vector2(10, parentSlider.Rect.Height);
-            this.Position = new Vector2((float)parentSlider.Rect.X, (float)parentSlider.Rect.Y);
+            this.Position = new Vector2(parentSlider.Rect.X, parentSlider.Rect.Y);
             this.onButtonClick = onButtonClick;
         }
 
