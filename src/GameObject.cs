@@ -190,7 +190,6 @@ namespace Grappling_Game
             if (collider != null)
                 collider.SetParent(this);
             Direction = direction;
-            Direction.Normalize();
             Texture = texture;
             Position = position;
             Size = size;

@@ -64,7 +64,6 @@ namespace Grappling_Game
             // Reads Order.txt, so the folder must hold one, or FileStream throws even though the
             // directory check passed.
             SetOrder();
-            return;
         }
 
         // Goes to the next level in the playlist upon completing the level

@@ -26,7 +26,6 @@ namespace Grappling_Game
                 tileUI.Text = value;
             }
         }
-        private Sprite texture;
         private SpriteFont spriteFont;
         private int tileIndex;
         public int TileIndex
@@ -119,11 +118,6 @@ namespace Grappling_Game
             {
                 tileUI.ColorTint = c;
             }));
-        }
-
-        private string GetMessage()
-        {
-            return null;
         }
 
         public override void Draw(SpriteBatch sb)

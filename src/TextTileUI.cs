@@ -32,8 +32,6 @@ namespace Grappling_Game
             // scaled text height, plus a TextScale/1.5 lift. At scale 1.5 the lift is 1 unit.
             Vector2 offset = Vector2.UnitY * (parentGO.Size.Y - TextScale / 2 * fontScaledDims.Y) / 2;
             Position = parentGO.Position + offset + (Vector2.UnitY * TextScale / 1.5f);
-            //since textTiles can't rotate, this function should work fine.
-            Vector2 parentRadii = ParentWorld.WorldToViewportScale(parentGO.Size);
         }
 
         public override void Update()
@@ -44,8 +42,6 @@ namespace Grappling_Game
             Vector2 fontScaledDims = ParentWorld.ViewportToWorldScale(Font.MeasureString(Text));
             Vector2 offset = Vector2.UnitY * (parentGO.Size.Y - TextScale / 2 * fontScaledDims.Y) / 2;
             Position = parentGO.Position + offset + (Vector2.UnitY * TextScale / 1.5f);
-            //since textTiles can't rotate, this function should work fine.
-            Vector2 parentRadii = ParentWorld.WorldToViewportScale(parentGO.Size);
         }
 
         public override void Draw(SpriteBatch sb)

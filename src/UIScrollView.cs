@@ -57,18 +57,15 @@ namespace Grappling_Game
             }
 
             maxScroll = 0;
-            int heightTracker = 0;
-            float heightTrackerFloat = 0f;
+            float heightTracker = 0f;
             // Walks upward from the last item until the items no longer fit, so that maxScroll is
             // the first start index that fills the view; when all of them fit it stays 0.
             for (int x = items.Length - 1; x >= 0; x--)
             {
-                heightTracker++;
-                heightTrackerFloat += items[x].Rect.Height + 1;
-                if (heightTrackerFloat > Rect.Height - (hasMargins ? 8 : 0))
+                heightTracker += items[x].Rect.Height + 1;
+                if (heightTracker > Rect.Height - (hasMargins ? 8 : 0))
                 {
                     maxScroll = x + 1;
-                    heightTracker--;
                     break;
                 }
             }
