@@ -108,16 +108,16 @@ namespace Grappling_Game
         public override void Draw(SpriteBatch sb)
         {
             base.Draw(sb);
-            // MeasureString gives pixels, so it is scaled by the draw scale and then divided by 64
-            // to get world units for centring over Size.X.
+            // MeasureString gives pixels, so it is scaled by the draw scale and then turned into
+            // world units for centring over Size.X.
             Vector2 textLength = ResourceManager.GameUIFont.MeasureString(name) * 1.5f;
             ParentWorld.DrawString(sb, Space.World, ResourceManager.GameUIFont, name, 
-                new Vector2(Position.X + (Size.X - textLength.X / 64) / 2f, Position.Y + 1.75f), 1.5f, Color.White, 1f);
+                new Vector2(Position.X + (Size.X - ParentWorld.ViewportToWorldScale(textLength.X)) / 2f, Position.Y + 1.75f), 1.5f, Color.White, 1f);
             if (description != null)
             {
                 textLength = ResourceManager.GameUIFont.MeasureString(description) * 1.25f;
                 ParentWorld.DrawString(sb, Space.World, ResourceManager.GameUIFont, description,
-                    new Vector2(Position.X + (Size.X - textLength.X / 64) / 2f, Position.Y + 0.25f), 1.25f, Color.White, 1f);
+                    new Vector2(Position.X + (Size.X - ParentWorld.ViewportToWorldScale(textLength.X)) / 2f, Position.Y + 0.25f), 1.25f, Color.White, 1f);
             }
         }
 
