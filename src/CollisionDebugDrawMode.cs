@@ -1,7 +1,7 @@
 namespace Grappling_Game
 {
     /// <summary>
-    /// Used to determine whether the CollisionManager should draw debug shapes when drawing collision events and colliders.
+    /// Used to determine whether the PhysicsManager should draw debug shapes when drawing collision events and colliders.
     /// </summary>
     public enum CollisionDebugDrawMode
     {

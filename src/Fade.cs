@@ -1,7 +1,7 @@
 namespace Grappling_Game
 {
     /// <summary>
-    /// Used to denote whether or not a WorldControl fades in or out when spawning.
+    /// Used to denote whether or not the screen fades in or out, as when a level starts or restarts.
     /// </summary>
     public enum Fade
     {

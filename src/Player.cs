@@ -195,7 +195,7 @@ namespace Grappling_Game
                         //coyoteTimer corresponds to players ability to jump, and keeps track of how long it has been since the player left the ground.
                         if (Grounded)
                         {
-                            //if a jump key is pressed and it has been less than X frame since the player was last on the ground, buffer the jump so that it happens when the player lands on the ground
+                            //if a jump key is pressed and it has been less than 6 frames since the player was last on the ground, buffer the jump so that it happens when the player lands on the ground
                             if (coyoteTimer < 6 && InputManager.GetKey(Keys.Space))
                             {
 
@@ -211,7 +211,7 @@ namespace Grappling_Game
                         else
                         {
                             coyoteTimer--;
-                            //if jump key has just been pressed, buffer the input for X frames so that it can activate when the player has landed
+                            //if jump key has just been pressed, buffer the input for 5 frames so that it can activate when the player has landed
                             if (InputManager.GetKeyDown(Keys.Space))
                             {
                                 // Pressing Space in the air is remembered for 5 frames, so a press
@@ -352,8 +352,8 @@ namespace Grappling_Game
                             else
                             {
                                 // The hang duration is copied from the target, and Hanging counts
-                                // it down one per frame. OnGrappleReach presumably moves the
-                                // player into Hanging, since nothing here sets it.
+                                // it down one per frame. GrapplePoint.OnGrappleReach moves the
+                                // player into Hanging; nothing here sets it.
                                 grappleTimer = grappleTarget.GrappleTimer;
                                 grappleTarget.OnGrappleReach();
                             }
@@ -470,7 +470,7 @@ namespace Grappling_Game
             if (InvincibilityTimer <= 0)
             {
                 // The collision tags added when a hit is taken are released only when the
-                // invincibility timer reaches 0. Nothing shown here counts that timer down.
+                // invincibility timer reaches 0. GameObject.Update counts that timer down.
                 IgnoreCollisionsWith.Clear();
             }
         }
