@@ -48,16 +48,6 @@ namespace Grappling_Game
             Gravity = gravity;
         }
 
-        /// <summary>
-        /// A collider's world rectangle for the object it is checked for. A spawn made with
-        /// GameObject.Clone shares its prototype's collider, whose Parent is then the last clone,
-        /// so the owner's own position is used rather than WorldRect's.
-        /// </summary>
-        private static FloatRect RectOf(GameObject obj)
-        {
-            return obj.Collider.LocalRect + obj.Position;
-        }
-
         private static bool Collides(GameObject obj)
         {
             return obj.IsActive && obj.Collider != null && obj.Collider.Tag != ColliderTag.Default;
@@ -117,10 +107,10 @@ namespace Grappling_Game
         {
             if (obj.Collider == null)
                 return false;
-            FloatRect rect = RectOf(obj);
+            FloatRect rect = obj.Collider.WorldRect;
             foreach (GameObject blocker in BlockersOf(obj))
             {
-                FloatRect b = RectOf(blocker);
+                FloatRect b = blocker.Collider.WorldRect;
                 if (OverlapX(rect, b) > Epsilon && Math.Abs(rect.Bottom - b.Top) <= Epsilon)
                     return true;
             }
@@ -134,8 +124,8 @@ namespace Grappling_Game
         /// </summary>
         public Vector2 Sweep(GameObject obj, Vector2 movement, out bool blockedX, out bool blockedY)
         {
-            List<FloatRect> blockers = BlockersOf(obj).Select(RectOf).ToList();
-            FloatRect rect = RectOf(obj);
+            List<FloatRect> blockers = BlockersOf(obj).Select(o => o.Collider.WorldRect).ToList();
+            FloatRect rect = obj.Collider.WorldRect;
             float dx = SweepAxis(rect, movement.X, blockers, true, out blockedX);
             rect += new Vector2(dx, 0);
             float dy = SweepAxis(rect, movement.Y, blockers, false, out blockedY);
@@ -199,7 +189,7 @@ namespace Grappling_Game
                     GameObject a = colliding[i], b = colliding[j];
                     if (a.IsStatic && b.IsStatic && !a.Collider.IsTrigger && !b.Collider.IsTrigger || Ignores(a, b))
                         continue;
-                    FloatRect ra = RectOf(a), rb = RectOf(b);
+                    FloatRect ra = a.Collider.WorldRect, rb = b.Collider.WorldRect;
                     float ox = OverlapX(ra, rb), oy = OverlapY(ra, rb);
                     // Touching counts, but not meeting at a corner only.
                     if (ox < -Epsilon || oy < -Epsilon || (ox <= Epsilon && oy <= Epsilon))
@@ -233,7 +223,7 @@ namespace Grappling_Game
         /// </summary>
         private static void PushOut(GameObject body, GameObject blocker)
         {
-            FloatRect r = RectOf(body), b = RectOf(blocker);
+            FloatRect r = body.Collider.WorldRect, b = blocker.Collider.WorldRect;
             float ox = OverlapX(r, b), oy = OverlapY(r, b);
             if (ox <= Epsilon || oy <= Epsilon)
                 return;
@@ -303,7 +293,7 @@ namespace Grappling_Game
                     if (tags != null && tags.Contains(obj.Collider.Tag) == (exclusionMode == RaycastTagExclusionMode.ExcludeListed))
                         continue;
                     float distance;
-                    if (RayEnters(from, direction, RectOf(obj), out distance) && distance <= maxDistance && distance < nearest)
+                    if (RayEnters(from, direction, obj.Collider.WorldRect, out distance) && distance <= maxDistance && distance < nearest)
                     {
                         nearest = distance;
                         nearestTag = obj.Collider.Tag;
@@ -361,7 +351,7 @@ namespace Grappling_Game
                 foreach (GameObject obj in world.GameObjects.Where(Collides))
                 {
                     Color color = ColorOf(obj.Collider.Tag);
-                    world.DrawRect(sb, Space.World, RectOf(obj), thickness, obj.Collider.IsTrigger ? color * 0.5f : color, Layers.Debug);
+                    world.DrawRect(sb, Space.World, obj.Collider.WorldRect, thickness, obj.Collider.IsTrigger ? color * 0.5f : color, Layers.Debug);
                 }
             }
             if (world.DrawCollisions == CollisionDebugDrawMode.CollisionsOnly || world.DrawCollisions == CollisionDebugDrawMode.CollidersAndCollisions)
