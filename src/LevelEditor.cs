@@ -834,7 +834,7 @@ namespace Grappling_Game
             }
 
             int index = Level.GetSpawnValue(editedCell.X, editedCell.Y);
-            Level.ApplyEdit(new Edit(new Rectangle(editedCell.X, editedCell.Y, 1, 1), 1, -1, -1, index, editedObject.ToString()));
+            Level.ApplyEdit(new Edit(new Rectangle(editedCell.X, editedCell.Y, 1, 1), LayerBits[2], -1, -1, index, editedObject.ToString()));
             ClosePopup();
             if (refused.Count > 0)
                 ShowMessage("Not changed (out of range or unreadable): " + string.Join(", ", refused));
