@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
+using static Grappling_Game.Tests.GameFixture;
 
 namespace Grappling_Game.Tests
 {
@@ -35,11 +36,6 @@ namespace Grappling_Game.Tests
         private static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, Private).Invoke(target, args);
-        }
-
-        private static object Get(LevelEditor editor, string field)
-        {
-            return typeof(LevelEditor).GetField(field, Private).GetValue(editor);
         }
 
         private static void Brush(LevelEditor editor, int layer, int index)

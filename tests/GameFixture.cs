@@ -39,6 +39,17 @@ namespace Grappling_Game.Tests
             get { return (World)typeof(Game1).GetField("world", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game); }
         }
 
+        /// <summary>
+        /// The value of the object's property or field of that name, public or not.
+        /// </summary>
+        public static object Get(object o, string member)
+        {
+            Type t = o.GetType();
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            PropertyInfo p = t.GetProperty(member, all);
+            return p != null ? p.GetValue(o) : t.GetField(member, all).GetValue(o);
+        }
+
         public void Dispose()
         {
         }

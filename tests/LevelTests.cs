@@ -7,6 +7,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static Grappling_Game.Tests.GameFixture;
 
 namespace Grappling_Game.Tests
 {
@@ -31,14 +32,6 @@ namespace Grappling_Game.Tests
         private GameObject Player()
         {
             return fixture.World.FindObjectsOfType<GameObject>(true).First(o => o.GetType().Name == "Player");
-        }
-
-        private static object Get(object o, string member)
-        {
-            Type t = o.GetType();
-            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            PropertyInfo p = t.GetProperty(member, all);
-            return p != null ? p.GetValue(o) : t.GetField(member, all).GetValue(o);
         }
 
         private void Play(string level, LevelLocation location = LevelLocation.Normal)
